@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class TimeScaleChange
+{
+    public float m_flStartScale;
+    public float m_flEndScale;
+    public float m_flBeginFadeToEndScalelTime;
+    public float m_flEndChangeTime;
+    public TimeChangeEventType m_EventType;
+    public bool m_bStopAllChangesOnceFinished;
+    public bool m_bInfiniteUntilExplictlyDestroyed;
+
+    public TimeScaleChange(float flStartScale, float flEndScale, float flBeginFadeToEndScalelTime, float flEndChangeTime,
+        TimeChangeEventType eventType, bool bStopAllOnceFinished, bool bInfiniteUntilExplictlyDestroyed)
+    {
+        m_flStartScale = flStartScale;
+        m_flEndScale = flEndScale;
+        m_flBeginFadeToEndScalelTime = flBeginFadeToEndScalelTime;
+        m_flEndChangeTime = flEndChangeTime;
+        m_EventType = eventType;
+        m_bStopAllChangesOnceFinished = bStopAllOnceFinished;
+        m_bInfiniteUntilExplictlyDestroyed = bInfiniteUntilExplictlyDestroyed;
+    }
+}
