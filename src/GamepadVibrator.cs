@@ -20,7 +20,7 @@ public class GamepadVibrator : MonoBehaviour {
     private List<GamepadVibration> m_LeftVibrations = new List<GamepadVibration>();
     private List<GamepadVibration> m_RightVibrations = new List<GamepadVibration>();
 
-    public void StartNewLeftVibration(float flLeftVibrationValue, float flVibrationDuration, float flFadeDuration, bool bStopAllPrevious = false) {
+    public void StartNewLeftVibration(float flLeftVibrationValue, float flVibrationDuration, float flFadeDuration = 0f, bool bStopAllPrevious = false) {
         if (bStopAllPrevious) {
             m_LeftVibrations.Clear();
         }
@@ -30,7 +30,7 @@ public class GamepadVibrator : MonoBehaviour {
         m_LeftVibrations.Add(newVibration);
     }
 
-    public void StartNewRightVibration(float flRightVibrationValue, float flVibrationDuration, float flFadeDuration, bool bStopAllPrevious = false) {
+    public void StartNewRightVibration(float flRightVibrationValue, float flVibrationDuration, float flFadeDuration = 0f, bool bStopAllPrevious = false) {
         if (bStopAllPrevious) {
             m_RightVibrations.Clear();
         }

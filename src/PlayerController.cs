@@ -118,7 +118,7 @@ public class PlayerController : MonoBehaviour
     [Tooltip("How long a player is allowed to stay in the tunneling state before they are forced out.")]
     public float m_flMaxHoldTunnelCharge = 1.5f;
 
-    private TunnelingState m_TunnelingState = TunnelingState.NO_TUNNELING_STATE;
+    private TunnelingState m_TunnelingState = TunnelingState.TUNNELING_IDLE;
 
     private float m_flNextTunnelTime = 0.0f;
     private float m_flForcedBootOutTunnelTime = 0.0f;
@@ -185,7 +185,7 @@ public class PlayerController : MonoBehaviour
 
 
     float m_flTimeToNextPortalCreation = 0.0f;
-    PortalUsageState m_PortalUsageState = PortalUsageState.NO_PORTAL_USAGE_STATE;
+    PortalUsageState m_PortalUsageState = PortalUsageState.PORTAL_IDLE;
     GameObject m_ActivePortal = null;
 
     /////////////
@@ -856,7 +856,7 @@ public class PlayerController : MonoBehaviour
 
 
         //init, run setup
-        if(m_TunnelingState == TunnelingState.NO_TUNNELING_STATE || m_TunnelingState == TunnelingState.TUNNELING_FAILED) //may want to check other states here too
+        if(m_TunnelingState == TunnelingState.TUNNELING_IDLE || m_TunnelingState == TunnelingState.TUNNELING_FAILED) //may want to check other states here too
         {
             StartTunneling();
         }
