@@ -37,7 +37,15 @@ namespace UnityEngine
                 method = GetType().GetMethod(strMethod, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
                 m_Methods[(GetType(), strMethod)] = method;
             }
-            method?.Invoke(this, BindingFlags.DoNotWrapExceptions, null, null, null);
+            // An exception is logged and the frame goes on, as in Unity.
+            try
+            {
+                method?.Invoke(this, BindingFlags.DoNotWrapExceptions, null, null, null);
+            }
+            catch (Exception error)
+            {
+                Debug.LogError(error);
+            }
         }
 
         // A new instance with the public fields copied, as Unity's serialisation does; private state starts afresh.
