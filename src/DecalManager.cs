@@ -23,6 +23,7 @@ public class DecalManager : MonoBehaviour
         {
             Debug.LogWarning("Multiple decal managers existed, destroying excess.");
             Destroy(this);
+            return;
         }
 
         m_DecalManager = this;
@@ -103,6 +104,13 @@ public class DecalManager : MonoBehaviour
 
         // Set its color
         newDecal.GetComponent<SpriteRenderer>().color = decalTint;
+
+        // Stick it to what it was made on, and keep track of it.
+        if (parentObject != null)
+        {
+            newDecal.transform.parent = parentObject.transform;
+        }
+        m_ActiveDecals.Add(newDecal);
     }
 
     void Update()

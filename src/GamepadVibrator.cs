@@ -60,6 +60,8 @@ public class GamepadVibrator : MonoBehaviour {
                     --i;
                     continue;
                 }
+
+                flCurrentVibrationValue *= flOverTime;
             }
 
             flTotalLeftVibration += flCurrentVibrationValue;
@@ -77,6 +79,8 @@ public class GamepadVibrator : MonoBehaviour {
                     --i;
                     continue;
                 }
+
+                flCurrentVibrationValue *= flOverTime;
             }
 
             flTotalRightVibration += flCurrentVibrationValue;

@@ -14,6 +14,7 @@ public class TimeManager : MonoBehaviour
         {
             Debug.LogError("Additional time managers were found, destroying excess.");
             Destroy(this);
+            return;
         }
 
         m_TimeManagerInstance = this;
