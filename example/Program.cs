@@ -143,7 +143,7 @@ public static class Program
             {
                 keys.Add(key);
             }
-            else if (typeof(Gamepad).GetProperty(parts[0]) != null && parts.Length <= 2)
+            else if (PadControl(parts[0]) != null && parts.Length <= 2)
             {
                 padInputs[parts[0]] = parts.Length == 2 ? parts[1] : "1";
             }
@@ -161,7 +161,7 @@ public static class Program
 
         // Read every value before anything is changed, so that a bad line changes nothing.
         Dictionary<string, object> padValues = padInputs.ToDictionary(input => input.Key, input =>
-            typeof(Gamepad).GetProperty(input.Key).PropertyType == typeof(StickControl) ? (object)ReadVector(input.Value) : ReadNumber(input.Value));
+            PadControl(input.Key).PropertyType == typeof(StickControl) ? (object)ReadVector(input.Value) : ReadNumber(input.Value));
 
         if (bPad == true && Gamepad.current == null)
         {
@@ -197,6 +197,12 @@ public static class Program
         {
             Host.Step();
         }
+    }
+
+    private static PropertyInfo PadControl(string strName)
+    {
+        PropertyInfo property = typeof(Gamepad).GetProperty(strName);
+        return property != null && typeof(InputControl).IsAssignableFrom(property.PropertyType) ? property : null;
     }
 
     private static float ReadNumber(string strValue)
