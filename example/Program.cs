@@ -125,9 +125,10 @@ public static class Program
         }
 
         List<KeyCode> keys = new List<KeyCode>();
-        Dictionary<string, string> padInputs = new Dictionary<string, string>();
+        Dictionary<string, object> padValues = new Dictionary<string, object>();
         Vector2? vecMouse = null;
         bool? bPad = null;
+        // Every input is read before anything is changed, so that a bad line changes nothing.
         foreach (string strToken in tokens.Skip(1))
         {
             string[] parts = strToken.Split('=');
@@ -145,7 +146,8 @@ public static class Program
             }
             else if (PadControl(parts[0]) != null && parts.Length <= 2)
             {
-                padInputs[parts[0]] = parts.Length == 2 ? parts[1] : "1";
+                string strValue = parts.Length == 2 ? parts[1] : "1";
+                padValues[parts[0]] = PadControl(parts[0]).PropertyType == typeof(StickControl) ? (object)ReadVector(strValue) : ReadNumber(strValue);
             }
             else
             {
@@ -154,14 +156,10 @@ public static class Program
         }
 
         bool bPadAfter = bPad ?? Gamepad.current != null;
-        if (padInputs.Count > 0 && !bPadAfter)
+        if (padValues.Count > 0 && !bPadAfter)
         {
             throw new FormatException("gamepad input with no gamepad: say pad first");
         }
-
-        // Read every value before anything is changed, so that a bad line changes nothing.
-        Dictionary<string, object> padValues = padInputs.ToDictionary(input => input.Key, input =>
-            PadControl(input.Key).PropertyType == typeof(StickControl) ? (object)ReadVector(input.Value) : ReadNumber(input.Value));
 
         if (bPad == true && Gamepad.current == null)
         {

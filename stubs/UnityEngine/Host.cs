@@ -23,7 +23,6 @@ namespace UnityEngine
             {
                 DestroyNow(obj);
             }
-            m_Objects.Clear();
             m_PendingDestroys.Clear();
             Resources.m_Assets.Clear();
 
