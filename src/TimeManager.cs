@@ -35,18 +35,25 @@ public class TimeManager : MonoBehaviour
             }
 
             // First check if this is past end change time
-            if (Time.time >= m_TimeScaleChangeList[i].m_flEndChangeTime && !m_TimeScaleChangeList[i].m_bInfiniteUntilExplictlyDestroyed)
+            if (Time.unscaledTime >= m_TimeScaleChangeList[i].m_flEndChangeTime && !m_TimeScaleChangeList[i].m_bInfiniteUntilExplictlyDestroyed)
             {
                 Debug.Log("TEST?");
+                // Stop every other change too if this one asks for it
+                if (m_TimeScaleChangeList[i].m_bStopAllChangesOnceFinished)
+                {
+                    m_TimeScaleChangeList.Clear();
+                    flCurrentTime = 1.0f;
+                    break;
+                }
                 m_TimeScaleChangeList.RemoveAt(i);
                 i--;
                 continue;
             }
 
             // Check if we should be lerping / changing the values to bring time back to normal.
-            if (Time.time >= m_TimeScaleChangeList[i].m_flBeginFadeToEndScalelTime)
+            if (Time.unscaledTime >= m_TimeScaleChangeList[i].m_flBeginFadeToEndScalelTime)
             {
-                float flProgress = (Time.time - m_TimeScaleChangeList[i].m_flBeginFadeToEndScalelTime) /
+                float flProgress = (Time.unscaledTime - m_TimeScaleChangeList[i].m_flBeginFadeToEndScalelTime) /
                                 (m_TimeScaleChangeList[i].m_flEndChangeTime - m_TimeScaleChangeList[i].m_flBeginFadeToEndScalelTime);
 
                 flProgress = Mathf.Min(flProgress, 1.0f);
@@ -70,7 +77,7 @@ public class TimeManager : MonoBehaviour
     {
         // Create and populate the needed variables.
         TimeScaleChange tempTimeChange = new TimeScaleChange(flStartScale, flEndScale, 
-                                            Time.time + flBeginFadeToEndScaleTime, Time.time + flEffectDuration,
+                                            Time.unscaledTime + flBeginFadeToEndScaleTime, Time.unscaledTime + flEffectDuration,
                                              eventType, bStopAllOnceFinished, bInfiniteUntilExplictlyDestroyed);
 
         // Add that change to the existing list, which will be recalculated each frame.

@@ -134,6 +134,13 @@ public class ManagerTests
 
         Program.Play("30");
         Assert.Equal(0.5f, Time.timeScale);
+
+        // A pause ends on the real clock, and one set to stop all ends the others with it.
+        TimeManager.m_TimeManagerInstance.CreateTimeChangeEvent(0.0f, 0.0f, 0.1f, 0.1f, TimeChangeEventType.TUNNELING_SLOWDOWN_EVENT, true);
+        Program.Play("1");
+        Assert.Equal(0.0f, Time.timeScale);
+        Program.Play("5");
+        Assert.Equal(1.0f, Time.timeScale);
     }
 
     [Fact]

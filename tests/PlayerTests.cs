@@ -164,7 +164,7 @@ public class PlayerTests
         Assert.Equal(1.0f, Time.timeScale);
 
         Program.Play("1 Mouse1");
-        Program.Play("440 Mouse1");
+        Program.Play("460 Mouse1");
         Assert.Empty(Live("TunnelIndicator"));
         Program.Play("1 Mouse1 Mouse0");
         Assert.Equal(0.0f, Position.x);
