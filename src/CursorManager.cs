@@ -18,13 +18,13 @@ public class CursorManager : MonoBehaviour
 	private void InputSystem_onDeviceChange(InputDevice inputDevice, InputDeviceChange changeType)
     {
 		// handle logic
-		if (changeType == InputDeviceChange.Removed)
+		if (changeType == InputDeviceChange.Removed && Gamepad.all.Count == 0)
         {
 			ShowCursor();
             return;
         }
 
-		if (changeType == InputDeviceChange.Added)
+		if (changeType == InputDeviceChange.Added && inputDevice is Gamepad)
 		{
 			HideCursor();
 		}

@@ -51,6 +51,15 @@ public class ManagerTests
         Assert.True(Cursor.visible);
         Program.Play("1 pad");
         Assert.False(Cursor.visible);
+
+        // Only the last gamepad going shows it, and other devices don't hide it.
+        Gamepad first = Gamepad.current;
+        InputSystem.AddDevice<Gamepad>();
+        InputSystem.RemoveDevice(first);
+        Assert.False(Cursor.visible);
+        Program.Play("1 nopad");
+        InputSystem.AddDevice<InputDevice>();
+        Assert.True(Cursor.visible);
     }
 
     [Fact]

@@ -2,6 +2,7 @@
 // The host sets a control's value; pressed and released are the changes since the frame before.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.InputSystem.Controls;
 
 namespace UnityEngine.InputSystem
@@ -27,6 +28,7 @@ namespace UnityEngine.InputSystem
     public class Gamepad : InputDevice
     {
         public static Gamepad current { get; internal set; }
+        public static IReadOnlyList<Gamepad> all => InputSystem.m_Devices.OfType<Gamepad>().ToList();
 
         public StickControl leftStick { get; }
         public StickControl rightStick { get; }
