@@ -51,10 +51,10 @@ public class TimeManager : MonoBehaviour
             }
 
             // Check if we should be lerping / changing the values to bring time back to normal.
-            if (Time.unscaledTime >= m_TimeScaleChangeList[i].m_flBeginFadeToEndScalelTime)
+            if (Time.unscaledTime >= m_TimeScaleChangeList[i].m_flBeginFadeToEndScaleTime)
             {
-                float flProgress = (Time.unscaledTime - m_TimeScaleChangeList[i].m_flBeginFadeToEndScalelTime) /
-                                (m_TimeScaleChangeList[i].m_flEndChangeTime - m_TimeScaleChangeList[i].m_flBeginFadeToEndScalelTime);
+                float flProgress = (Time.unscaledTime - m_TimeScaleChangeList[i].m_flBeginFadeToEndScaleTime) /
+                                (m_TimeScaleChangeList[i].m_flEndChangeTime - m_TimeScaleChangeList[i].m_flBeginFadeToEndScaleTime);
 
                 flProgress = Mathf.Min(flProgress, 1.0f);
                 flCurrentTime *= Mathf.Lerp(m_TimeScaleChangeList[i].m_flStartScale,
