@@ -145,7 +145,7 @@ public class PlayerController : MonoBehaviour
 
     BounceState m_BounceState = BounceState.BOUNCE_STATE_IDLE;
 
-    private float m_flVounceChargeAngularVelocityStart = 1000.0f;
+    private float m_flBounceChargeAngularVelocityStart = 1000.0f;
     private float m_flBounceChargeAngularVelocityPerSecond = 5000.0f;
 
     private float m_flBounceChargeTimer = 0.0f;
@@ -1078,7 +1078,7 @@ public class PlayerController : MonoBehaviour
                 m_flBounceStartHeight = transform.position.y;
                 m_flAccumulatedFallingHeight = 0.0f;
                 m_RigidBody2D.freezeRotation = false;
-                m_RigidBody2D.angularVelocity = m_flVounceChargeAngularVelocityStart;
+                m_RigidBody2D.angularVelocity = m_flBounceChargeAngularVelocityStart;
                 m_BounceState = BounceState.BOUNCE_STATE_CHARGING;
             }
         }
@@ -1548,10 +1548,10 @@ public class PlayerController : MonoBehaviour
             thePhantom.transform.parent = transform;
         }
 
-        SpriteRenderer phantomSpriteRendere = thePhantom.GetComponent<SpriteRenderer>();
-        phantomSpriteRendere.sprite = m_SpriteRenderer.sprite;
-        phantomSpriteRendere.color = m_SpriteRenderer.color;
-        phantomSpriteRendere.color = new Color(phantomSpriteRendere.color.r, phantomSpriteRendere.color.g, phantomSpriteRendere.color.b, flStartingAlpha);
+        SpriteRenderer phantomSpriteRenderer = thePhantom.GetComponent<SpriteRenderer>();
+        phantomSpriteRenderer.sprite = m_SpriteRenderer.sprite;
+        phantomSpriteRenderer.color = m_SpriteRenderer.color;
+        phantomSpriteRenderer.color = new Color(phantomSpriteRenderer.color.r, phantomSpriteRenderer.color.g, phantomSpriteRenderer.color.b, flStartingAlpha);
         //Set its life time, anything but going forever
         PhantomPlayer phantomLogic = thePhantom.GetComponent<PhantomPlayer>();
         phantomLogic.SetLifeTime(flPhantomLifetime);
