@@ -922,7 +922,7 @@ public class PlayerController : MonoBehaviour
 
             if(IsTunnelingValid())
             {
-                transform.position = (Vector3)m_TunnelingIndicator.GetComponent<TunnelIndicator>().GetTunnelingPosition();
+                transform.position = m_TunnelingIndicator.GetComponent<TunnelIndicator>().GetTunnelingPosition();
                 QuitTunneling(TunnelingState.TUNNELING_SUCCEEDED);
 
                 //rumble controllers
@@ -1424,7 +1424,7 @@ public class PlayerController : MonoBehaviour
                     float flRumble = flRumbleSmallAmount + (flRumbleMaxAmount * flChargePercentage);
                     m_GamepadVibrator.StartNewLeftVibration(flRumble, Time.deltaTime);
 
-                    Vector3 vecPhantomSpawnPoint = transform.position + new Vector3(Random.Range(-0.15f, 0.15f), Random.Range(-0.15f, 0.15f), 0.0f); ;
+                    Vector3 vecPhantomSpawnPoint = transform.position + new Vector3(Random.Range(-0.15f, 0.15f), Random.Range(-0.15f, 0.15f), 0.0f);
                     CreatePhantom(vecPhantomSpawnPoint, 0.5f, Time.deltaTime * 4.0f, true, 1.0f, 1.25f, Time.deltaTime * 4.0f);
                 }
             }
