@@ -768,7 +768,7 @@ public class PlayerController : MonoBehaviour
         BeamInstance.GetComponent<LineRenderer>().SetPosition(1, vecTargetSpot);
 
         //Charge up VFX(just color for now)
-        m_SpriteRenderer.color = new Color(0.0f, 0.0f, 0.5019608f);
+        m_SpriteRenderer.color = new Color(0.0f, 0.0f, 128.0f / 255.0f);
         m_flReturnToIdleColorTime = Time.time + 0.125f;
         //burst a phantom
         CreatePhantom(transform.position, 0.4f, 0.15f, true, 1.0f, 1.8f, 0.15f);
@@ -1509,22 +1509,22 @@ public class PlayerController : MonoBehaviour
             }
             if(m_BounceState != BounceState.BOUNCE_STATE_IDLE && m_BounceState != BounceState.BOUNCE_STATE_SHOOTING_UP_INTERUPTED)
             {
-                m_SpriteRenderer.color = new Color(1.0f, 0.64705884f, 0.0f);
+                m_SpriteRenderer.color = new Color(1.0f, 165.0f / 255.0f, 0.0f);
                 return;
             }
             if(m_TunnelingState == TunnelingState.TUNNELING_SETUP)
             {
-                m_SpriteRenderer.color = new Color(0.25490198f, 0.4117647f, 0.88235295f);
+                m_SpriteRenderer.color = new Color(65.0f / 255.0f, 105.0f / 255.0f, 225.0f / 255.0f);
                 return;
             }
             if(m_bHasDoubleJumped)
             {
-                m_SpriteRenderer.color = new Color(0.49803922f, 1.0f, 0.0f);
+                m_SpriteRenderer.color = new Color(127.0f / 255.0f, 1.0f, 0.0f);
                 return;
             }
             if (m_JumpState == PlayerJumpState.DOUBLE_JUMPING_CHARGING)
             {
-                m_SpriteRenderer.color = new Color(0.59607846f, 0.9843137f, 0.59607846f);
+                m_SpriteRenderer.color = new Color(152.0f / 255.0f, 251.0f / 255.0f, 152.0f / 255.0f);
                 return;
             }
 
