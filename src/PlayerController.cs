@@ -515,8 +515,8 @@ public class PlayerController : MonoBehaviour
     void OnGrounded()
     {
         //stop any jumps
-        Vector3 v = CheckGroundCollision().point;
-        Debug.DrawLine(v, v + new Vector3(0.0f, 1.0f, 0.0f));
+        Vector3 vecGroundPoint = CheckGroundCollision().point;
+        Debug.DrawLine(vecGroundPoint, vecGroundPoint + new Vector3(0.0f, 1.0f, 0.0f));
         transform.position = new Vector3(transform.position.x, CheckGroundCollision().point.y + (m_flHalfPlayerSize * transform.localScale.y), transform.position.z);
         //set state
         m_JumpState = PlayerJumpState.GROUNDED;

@@ -99,10 +99,10 @@ public class TunnelIndicator : MonoBehaviour
 
     private bool PhantomInvalid(GameObject phantomToCheck)
     {
-        ContactFilter2D cf = new ContactFilter2D();
-        Collider2D[] c = new Collider2D[1];
+        ContactFilter2D contactFilter = new ContactFilter2D();
+        Collider2D[] overlappingColliders = new Collider2D[1];
 
-        if (phantomToCheck.GetComponent<Collider2D>().OverlapCollider(cf, c) == 0)
+        if (phantomToCheck.GetComponent<Collider2D>().OverlapCollider(contactFilter, overlappingColliders) == 0)
         {
             return false;
         }
